@@ -402,10 +402,10 @@ namespace TeltaTia
 			if (serviceItem == null)
 				return;
 
-			// An empty ClusterOwner never matches. When the owner equals
+			// An empty ClusterOwner never matches. When the owner is a node other than
 			// MainForm.ClusterMachineName, the status buttons are disabled and the host message is
 			// shown with the owner and group filled in.
-			var isClusterServiceLocal = !string.IsNullOrEmpty(serviceItem.ClusterOwner) && string.Equals(serviceItem.ClusterOwner, this.MainForm.ClusterMachineName, StringComparison.OrdinalIgnoreCase);
+			var isClusterServiceLocal = !string.IsNullOrEmpty(serviceItem.ClusterOwner) && !string.Equals(serviceItem.ClusterOwner, this.MainForm.ClusterMachineName, StringComparison.OrdinalIgnoreCase);
 
 			this.pnlServiceStatusButtons.Enabled = !isClusterServiceLocal;
 			this.lblClusterHostInfo.Visible = isClusterServiceLocal;
