@@ -7,7 +7,7 @@ work=$(mktemp -d)
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null || true; rm -rf "$work"' EXIT
 
-port=${TELTATIA_TEST_SQL_PORT:-14331}
+port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
 python3 stubs/sqlserver/sqlserver_standin.py --port "$port" --db "$work/sql.sqlite" > "$work/sql.log" 2>&1 &
 pids+=($!)
 for _ in $(seq 50); do grep -q listening "$work/sql.log" && break; sleep 0.2; done

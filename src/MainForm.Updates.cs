@@ -25,7 +25,7 @@ namespace TeltaTia
 
         public int AutomaticUpdateTime { get; set; }
 
-        public static string InstallFolder => Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+        public static string InstallFolder => Path.GetDirectoryName(new Uri(typeof(MainForm).Assembly.CodeBase).LocalPath);
 
         /// <summary>
         /// Copies the files of sourceDirName (and its subfolders when copySubDirs) into destDirName.

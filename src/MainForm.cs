@@ -63,7 +63,7 @@ namespace TeltaTia
             //
             // MainForm
             //
-            this.ClientSize = new Size(720, 420);
+            this.ClientSize = new Size(800, 480);
             this.Controls.Add(this.pnlContent);
             this.Controls.Add(this.tsNavigation);
             this.Name = "MainForm";

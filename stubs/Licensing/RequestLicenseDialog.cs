@@ -21,7 +21,7 @@ namespace TeltaTia
             { LicenseStatusEnum.Expired, "Expired" },
             { LicenseStatusEnum.InSupport, "In support" },
             { LicenseStatusEnum.MaintenanceExceeded, "Maintenance exceeded: this version is newer than the license covers" },
-            { LicenseStatusEnum.InvalidProductKey, "Invalid license: the license service refused it" },
+            { LicenseStatusEnum.InvalidProductKey, "Refused by the license service" },
         };
 
         private ProductTypeEnum _product;

@@ -11,19 +11,18 @@ public class LicensesTests
         + "<Product Name=\"DataCollectionCube\" /><Server Name=\"SRV1\" OSSerialNumber=\"00330-80000-00000-AA123\" />"
         + "<Client Name=\"PC1\" /><Signature>q83vEjRWeJA=</Signature></License>";
 
-    public LicensesTests()
-    {
-        MainForm.ConnectionString = Environment.GetEnvironmentVariable("TELTATIA_TEST_SQL");
-    }
-
     [Fact]
     public void LoadLicenses_FillsItemsFromTheirRow_AndClearsItemsWithoutOne()
     {
-        LicensesUserControl.WriteLicenseToDatabase(License, "SRV1", "PC1", 31, MainForm.ConnectionString);
+        var sql = Environment.GetEnvironmentVariable("TELTATIA_TEST_SQL");
+        LicensesUserControl.WriteLicenseToDatabase(License, "SRV1", "PC1", 31, sql);
         var withRow = new ServiceItem { ASServerFullName = "SRV1", ServerID = 31 };
         var withoutRow = new ServiceItem { ASServerFullName = "SRV2", ServerID = 32, LicenseText = "old", LicenseType = "Trial", LicenseStatus = LicenseStatusEnum.Licensed };
 
-        MainForm.LoadLicenses(new List<ServiceItem> { withRow, withoutRow });
+        using (var form = new MainForm { ConnectionString = sql })
+        {
+            form.LoadLicenses(new List<ServiceItem> { withRow, withoutRow });
+        }
 
         Assert.Equal(License, withRow.LicenseText);
         Assert.Equal(LicenseStatusEnum.InvalidProductKey, withRow.LicenseStatus);

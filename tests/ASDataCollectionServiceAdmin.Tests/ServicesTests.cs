@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TeltaTia;
+using Xunit;
+
+namespace ASDataCollectionServiceAdmin.Tests
+{
+    /// <summary>
+    /// The service jobs against the service manager/WMI stand-in's machine folder.
+    /// </summary>
+    public class ServicesTests : IDisposable
+    {
+        private static readonly string MachineFolder = Environment.GetEnvironmentVariable("TELTATIA_MACHINE_DIR");
+        private readonly MainForm _mainForm = new MainForm { ConnectionString = Environment.GetEnvironmentVariable("TELTATIA_TEST_SQL") };
+
+        public ServicesTests()
+        {
+            if (Directory.Exists(Path.Combine(MachineFolder, "services")))
+                Directory.Delete(Path.Combine(MachineFolder, "services"), true);
+            AddService("MSOLAP$INST1", "State=Running");
+        }
+
+        public void Dispose()
+        {
+            _mainForm.Dispose();
+        }
+
+        private static void AddService(string name, params string[] lines)
+        {
+            Directory.CreateDirectory(Path.Combine(MachineFolder, "services"));
+            File.WriteAllLines(Path.Combine(MachineFolder, "services", name), lines);
+        }
+
+        private static string ServiceState(string name)
+        {
+            return File.ReadAllLines(Path.Combine(MachineFolder, "services", name)).Single(x => x.StartsWith("State=")).Substring(6);
+        }
+
+        private ServiceItem CheckedItem()
+        {
+            _mainForm.CheckServices();
+            return _mainForm.ServiceItems.Single();
+        }
+
+        [Fact]
+        public void InstallThenUninstallOneInstance()
+        {
+            var item = CheckedItem();
+            Assert.Equal(Environment.MachineName.ToUpper() + @"\INST1", item.ASServerFullName);
+            Assert.Equal("Not Installed", item.ServiceStatus);
+
+            _mainForm.InstallService(MainForm.InstallFolder, item.ServiceFolder, item);
+
+            Assert.True(File.Exists(item.ServicePath));
+            Assert.Equal("Stopped", item.ServiceStatus);
+            Assert.Equal("LocalSystem", item.ServiceLogonAccount);
+            Assert.Equal("8090", item.ServicePort);
+            Assert.NotEqual(string.Empty, item.ServiceVersion);
+            Assert.NotEqual(0, item.ServerID);
+
+            _mainForm.UninstallService(item);
+
+            Assert.False(item.IsInstalled);
+            Assert.False(File.Exists(Path.Combine(MachineFolder, "services", item.ServiceName)));
+        }
+
+        [Fact]
+        public void ReinstallOfARunningServiceStopsAndRestartsIt()
+        {
+            var item = CheckedItem();
+            AddService(item.ServiceName, "PathName=" + item.ServicePath, "State=Running", "StartMode=Auto");
+
+            _mainForm.InstallService(MainForm.InstallFolder, item.ServiceFolder, item);
+
+            Assert.True(File.Exists(item.ServicePath));
+            Assert.Equal("Running", ServiceState(item.ServiceName));
+            Assert.Equal(ServiceStatusEnum.Working, item.ServiceState);
+            Assert.Equal("Automatic", item.ServiceStartupType);
+        }
+
+        [Fact]
+        public void ScreenStartsPausesResumesAndStopsTheService()
+        {
+            var item = CheckedItem();
+            AddService(item.ServiceName, "State=Stopped");
+            using (var screen = new ServicesUserControl(_mainForm))
+            {
+                Action<string> call = name => typeof(ServicesUserControl)
+                    .GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { item });
+
+                call("StartService");
+                Assert.Equal("Running", ServiceState(item.ServiceName));
+                call("PauseService");
+                Assert.Equal("Paused", ServiceState(item.ServiceName));
+                call("PauseService");
+                Assert.Equal("Running", ServiceState(item.ServiceName));
+                call("StopService");
+                Assert.Equal("Stopped", ServiceState(item.ServiceName));
+            }
+        }
+
+        [Fact]
+        public void CheckFillsTheItemAndMarksARemovedServiceNotInstalled()
+        {
+            var item = CheckedItem();
+            AddService(item.ServiceName, "State=Running", "StartMode=Manual", @"StartName=NT AUTHORITY\LocalService", "Description=Collects data");
+
+            _mainForm.CheckServices();
+            Assert.Equal("Running", item.ServiceStatus);
+            Assert.Equal("Manual", item.ServiceStartupType);
+            Assert.Equal(@"NT AUTHORITY\LocalService", item.ServiceLogonAccount);
+            Assert.Equal("Collects data", item.ServiceDescription);
+            Assert.Equal(ServiceStatusEnum.Working, item.ServiceState);
+
+            File.Delete(Path.Combine(MachineFolder, "services", item.ServiceName));
+            _mainForm.CheckServices();
+            Assert.Equal("Not Installed", item.ServiceStatus);
+            Assert.Equal(ServiceStatusEnum.UnknownState, item.ServiceState);
+
+            File.Delete(Path.Combine(MachineFolder, "services", "MSOLAP$INST1"));
+            _mainForm.CheckServices();
+            Assert.Empty(_mainForm.ServiceItems);
+        }
+    }
+}
