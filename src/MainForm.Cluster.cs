@@ -100,7 +100,7 @@ namespace TeltaTia
 
                 item.RunningInClusterMode = asResource != null;
                 item.ClusterGroup = asResource == null ? string.Empty : asResource.Item1.Name;
-                item.ClusterOwner = asResource == null ? string.Empty : asResource.Item2;
+                item.ClusterOwner = asResource == null ? string.Empty : asResource.Item2 ?? string.Empty;
                 item.ASClusterResource = asResource == null ? string.Empty : asResource.Item3.Name;
                 item.ServiceClusterResource = serviceResource == null ? string.Empty : serviceResource.Item3.Name;
             }

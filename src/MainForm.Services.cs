@@ -17,7 +17,7 @@ namespace TeltaTia
     /// </summary>
     public partial class MainForm
     {
-        private const int CheckServicesInterval = 10000;
+        private const int CheckServicesInterval = 5000;
         private static readonly TimeSpan ServiceTimeout = TimeSpan.FromSeconds(30);
         private ProgressForm _progressForm;
 

@@ -52,7 +52,7 @@ namespace TeltaTia
             // 
             // txtUsername
             // 
-            this.txtUsername.Location = new Point(160, 12);
+            this.txtUsername.Location = new Point(170, 12);
             this.txtUsername.Name = "txtUsername";
             this.txtUsername.Size = new Size(200, 20);
             this.txtUsername.TabIndex = 0;
@@ -66,7 +66,7 @@ namespace TeltaTia
             // 
             // txtPassword
             // 
-            this.txtPassword.Location = new Point(160, 41);
+            this.txtPassword.Location = new Point(170, 41);
             this.txtPassword.Name = "txtPassword";
             this.txtPassword.Size = new Size(200, 20);
             this.txtPassword.TabIndex = 1;
@@ -75,7 +75,7 @@ namespace TeltaTia
             // btnOK
             // 
             this.btnOK.DialogResult = DialogResult.OK;
-            this.btnOK.Location = new Point(204, 76);
+            this.btnOK.Location = new Point(214, 76);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new Size(75, 23);
             this.btnOK.TabIndex = 2;
@@ -84,7 +84,7 @@ namespace TeltaTia
             // btnCancel
             // 
             this.btnCancel.DialogResult = DialogResult.Cancel;
-            this.btnCancel.Location = new Point(285, 76);
+            this.btnCancel.Location = new Point(295, 76);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new Size(75, 23);
             this.btnCancel.TabIndex = 3;
@@ -94,7 +94,7 @@ namespace TeltaTia
             // 
             this.AcceptButton = this.btnOK;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new Size(374, 111);
+            this.ClientSize = new Size(384, 111);
             this.Controls.Add(this.lblUsername);
             this.Controls.Add(this.txtUsername);
             this.Controls.Add(this.lblPassword);

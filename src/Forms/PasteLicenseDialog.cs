@@ -8,6 +8,7 @@ namespace TeltaTia.Forms
     /// </summary>
     public class PasteLicenseDialog : Form
     {
+        private Label lblPrompt;
         private TextBox txtLicense;
         private Button btnOK;
         private Button btnCancel;
@@ -24,20 +25,28 @@ namespace TeltaTia.Forms
 
         private void InitializeComponent()
         {
+            this.lblPrompt = new Label();
             this.txtLicense = new TextBox();
             this.btnOK = new Button();
             this.btnCancel = new Button();
             this.SuspendLayout();
             // 
+            // lblPrompt
+            // 
+            this.lblPrompt.AutoSize = true;
+            this.lblPrompt.Location = new System.Drawing.Point(12, 9);
+            this.lblPrompt.Name = "lblPrompt";
+            this.lblPrompt.Text = "Paste the license text:";
+            // 
             // txtLicense
             // 
             this.txtLicense.AcceptsReturn = true;
             this.txtLicense.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            this.txtLicense.Location = new System.Drawing.Point(12, 12);
+            this.txtLicense.Location = new System.Drawing.Point(12, 28);
             this.txtLicense.Multiline = true;
             this.txtLicense.Name = "txtLicense";
             this.txtLicense.ScrollBars = ScrollBars.Both;
-            this.txtLicense.Size = new System.Drawing.Size(456, 257);
+            this.txtLicense.Size = new System.Drawing.Size(456, 241);
             this.txtLicense.TabIndex = 0;
             this.txtLicense.WordWrap = false;
             // 
@@ -65,6 +74,7 @@ namespace TeltaTia.Forms
             // 
             this.CancelButton = this.btnCancel;
             this.ClientSize = new System.Drawing.Size(480, 312);
+            this.Controls.Add(this.lblPrompt);
             this.Controls.Add(this.txtLicense);
             this.Controls.Add(this.btnOK);
             this.Controls.Add(this.btnCancel);

@@ -58,7 +58,6 @@ namespace TeltaTia
             this.lblInfo.Location = new System.Drawing.Point(12, 12);
             this.lblInfo.Name = "lblInfo";
             this.lblInfo.Size = new System.Drawing.Size(396, 40);
-            this.lblInfo.Text = "A license request file is written to the license folder and sent to the license service.";
             // 
             // lblResult
             // 
@@ -99,6 +98,12 @@ namespace TeltaTia
             this.StartPosition = FormStartPosition.CenterParent;
             this.Text = "Request License";
             this.ResumeLayout(false);
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            lblInfo.Text = string.Format("Request writes a license request for {0} into the license folder and sends it to the license service.", ServerNetBIOSName);
         }
 
         private void btnRequest_Click(object sender, EventArgs e)

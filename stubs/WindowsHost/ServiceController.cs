@@ -43,11 +43,6 @@ namespace System.ServiceProcess
         private string _displayName;
         private ServiceControllerStatus? _status;
 
-        public ServiceController()
-        {
-            MachineName = ".";
-        }
-
         public ServiceController(string name) : this(name, ".")
         {
         }
@@ -102,11 +97,6 @@ namespace System.ServiceProcess
         {
             _status = null;
             _displayName = null;
-        }
-
-        public void Close()
-        {
-            Refresh();
         }
 
         public void Start()
