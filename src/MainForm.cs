@@ -212,12 +212,6 @@ namespace TeltaTia
             }
             Process.Start("notepad", fileTraceListener.LogFileName);
         }
-
-        protected void RaisePropertyChanged(string propertyName)
-        {
-            if (PropertyChanged != null)
-                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-        }
         #endregion
     }
 }

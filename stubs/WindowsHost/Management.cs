@@ -142,53 +142,13 @@ namespace System.Management
             ((ICollection)_items).CopyTo(array, index);
         }
 
-        public ManagementObjectEnumerator GetEnumerator()
+        public IEnumerator GetEnumerator()
         {
-            return new ManagementObjectEnumerator(_items);
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
+            return _items.GetEnumerator();
         }
 
         public void Dispose()
         {
-        }
-
-        public class ManagementObjectEnumerator : IEnumerator, IDisposable
-        {
-            private readonly List<ManagementBaseObject> _items;
-            private int _index = -1;
-
-            internal ManagementObjectEnumerator(List<ManagementBaseObject> items)
-            {
-                _items = items;
-            }
-
-            public ManagementBaseObject Current
-            {
-                get { return _items[_index]; }
-            }
-
-            object IEnumerator.Current
-            {
-                get { return Current; }
-            }
-
-            public bool MoveNext()
-            {
-                return ++_index < _items.Count;
-            }
-
-            public void Reset()
-            {
-                _index = -1;
-            }
-
-            public void Dispose()
-            {
-            }
         }
     }
 
@@ -251,45 +211,9 @@ namespace System.Management
             ((ICollection)_items).CopyTo(array, index);
         }
 
-        public PropertyDataEnumerator GetEnumerator()
+        public IEnumerator GetEnumerator()
         {
-            return new PropertyDataEnumerator(_items);
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-
-        public class PropertyDataEnumerator : IEnumerator
-        {
-            private readonly List<PropertyData> _items;
-            private int _index = -1;
-
-            internal PropertyDataEnumerator(List<PropertyData> items)
-            {
-                _items = items;
-            }
-
-            public PropertyData Current
-            {
-                get { return _items[_index]; }
-            }
-
-            object IEnumerator.Current
-            {
-                get { return Current; }
-            }
-
-            public bool MoveNext()
-            {
-                return ++_index < _items.Count;
-            }
-
-            public void Reset()
-            {
-                _index = -1;
-            }
+            return _items.GetEnumerator();
         }
     }
 
