@@ -21,7 +21,7 @@ fi
 
 # A fresh build has no database in its config file; point it at the stand-in (empty it to be
 # asked through the connection dialog instead).
-if grep -q 'name="TeltaTia" connectionString=""' "$exe.config"; then
+if [ -z "${TELTATIA_ASK_CONNECTION:-}" ] && grep -q 'name="TeltaTia" connectionString=""' "$exe.config"; then
   sed -i "s|name=\"TeltaTia\" connectionString=\"\"|name=\"TeltaTia\" connectionString=\"Data Source=127.0.0.1,$port;Initial Catalog=TeltaTia;User ID=sa;Password=standin\"|" "$exe.config"
 fi
 

@@ -42,6 +42,7 @@ namespace TeltaTia
         private ProgressBar prbDownloadStatus;
         private TextBox txtUpdateAvailability;
         private Button btnCheckForUpdate;
+        private Button btnOpenLogFile;
         private PictureBox pictureBox2;
         private GroupBox groupBox1;
         private GroupBox groupBox2;
@@ -464,6 +465,7 @@ namespace TeltaTia
             this.pictureBox4 = new PictureBox();
             this.prbDownloadStatus = new ProgressBar();
             this.btnCheckForUpdate = new Button();
+            this.btnOpenLogFile = new Button();
             this.txtUpdateAvailability = new TextBox();
             this.label11 = new Label();
             this.groupBox1 = new GroupBox();
@@ -533,6 +535,7 @@ namespace TeltaTia
             this.groupBox2.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.groupBox2.Controls.Add(this.pnlDownload);
             this.groupBox2.Controls.Add(this.btnCheckForUpdate);
+            this.groupBox2.Controls.Add(this.btnOpenLogFile);
             this.groupBox2.Controls.Add(this.txtUpdateAvailability);
             this.groupBox2.Location = new Point(14, 210);
             this.groupBox2.Name = "groupBox2";
@@ -579,6 +582,16 @@ namespace TeltaTia
             this.btnCheckForUpdate.Text = "Check For Update";
             this.btnCheckForUpdate.UseVisualStyleBackColor = true;
             this.btnCheckForUpdate.Click += new EventHandler(this.btnCheckForUpdate_Click);
+            //
+            // btnOpenLogFile
+            //
+            this.btnOpenLogFile.Location = new Point(15, 48);
+            this.btnOpenLogFile.Name = "btnOpenLogFile";
+            this.btnOpenLogFile.Size = new Size(120, 23);
+            this.btnOpenLogFile.TabIndex = 1;
+            this.btnOpenLogFile.Text = "Open Log File";
+            this.btnOpenLogFile.UseVisualStyleBackColor = true;
+            this.btnOpenLogFile.Click += new EventHandler(this.btnOpenLogFile_Click);
             //
             // txtUpdateAvailability
             //

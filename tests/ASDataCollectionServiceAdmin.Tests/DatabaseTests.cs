@@ -1,7 +1,10 @@
 using System;
 using System.Data;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Text;
 using Microsoft.Data.ConnectionUI;
 using TeltaTia;
@@ -81,6 +84,32 @@ namespace ASDataCollectionServiceAdmin.Tests
                     Assert.EndsWith("HOST#SQL2_PC1_License.xml", (string)rdr["ConfigOwner"]);
                     Assert.False(rdr.Read());
                 }
+            }
+        }
+
+        [Fact]
+        public void LicenseListShowsTheServersOfTblServersWhenShowAllIsChecked()
+        {
+            using (var conn = new SqlConnection(Sql))
+            using (var cmd = new SqlCommand("insert tblServers (ServerName, ServerOSSerialNumber) values (@ServerName, @ServerOSSerialNumber)", conn))
+            {
+                conn.Open();
+                cmd.Parameters.AddWithValue("@ServerName", @"otherhost\sql9");
+                cmd.Parameters.AddWithValue("@ServerOSSerialNumber", "X-9");
+                cmd.ExecuteNonQuery();
+            }
+
+            using (var mainForm = new MainForm { ConnectionString = Sql })
+            using (var screen = new LicensesUserControl(mainForm))
+            {
+                Func<string, object> field = name => typeof(LicensesUserControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+                ((CheckBox)field("chkShowAllLicenses")).Checked = true;
+                typeof(LicensesUserControl).GetMethod("LoadLicenses", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+
+                var item = ((ServiceItemsList)field("ServiceItems")).Single(x => x.ASServerFullName == @"OTHERHOST\SQL9");
+                Assert.Equal("X-9", item.ServerOSSerialNumber);
+                Assert.NotEqual(0, item.ServerID);
+                Assert.Contains(item, (List<ServiceItem>)field("NonLocalServceItems"));
             }
         }
 
