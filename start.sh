@@ -26,7 +26,9 @@ if [ -z "${TELTATIA_ASK_CONNECTION:-}" ] && grep -q 'name="TeltaTia" connectionS
 fi
 
 if [ -z "${DISPLAY:-}" ]; then
-  Xvfb :98 -screen 0 1024x768x24 > /dev/null 2>&1 &
-  export DISPLAY=:98
+  rm -f "$state/display"
+  Xvfb -displayfd 3 -screen 0 1024x768x24 3> "$state/display" > /dev/null 2>&1 &
+  for _ in $(seq 50); do [ -s "$state/display" ] && break; sleep 0.2; done
+  export DISPLAY=:$(cat "$state/display")
 fi
 exec mono "$exe" "$@"

@@ -13,9 +13,10 @@ pids+=($!)
 for _ in $(seq 50); do grep -q listening "$work/sql.log" && break; sleep 0.2; done
 
 if [ -z "${DISPLAY:-}" ]; then
-  Xvfb :97 -screen 0 1024x768x24 > /dev/null 2>&1 &
+  Xvfb -displayfd 3 -screen 0 1024x768x24 3> "$work/display" > /dev/null 2>&1 &
   pids+=($!)
-  export DISPLAY=:97
+  for _ in $(seq 50); do [ -s "$work/display" ] && break; sleep 0.2; done
+  export DISPLAY=:$(cat "$work/display")
 fi
 
 export TELTATIA_TEST_SQL="Data Source=127.0.0.1,$port;Initial Catalog=TeltaTia;User ID=sa;Password=standin"
