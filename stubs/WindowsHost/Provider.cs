@@ -121,8 +121,6 @@ namespace WindowsHostStandIn
         private static readonly Dictionary<string, string> Methods = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "Win32_Service.Create", "Name DisplayName PathName ServiceType ErrorControl StartMode DesktopInteract StartName StartPassword LoadOrderGroup LoadOrderGroupDependencies ServiceDependencies" },
-            { "Win32_Service.StartService", "" },
-            { "Win32_Service.StopService", "" },
             { "Win32_Service.Delete", "" },
             { "MSCluster_Resource.CreateResource", "Group ResourceName ResourceType SeparateMonitor" },
             { "MSCluster_Resource.BringOnline", "TimeOut" },
@@ -360,10 +358,6 @@ namespace WindowsHostStandIn
                 {
                     case "win32_service.create":
                         return Result(CreateService(p));
-                    case "win32_service.startservice":
-                        return Result(ServiceResult(Machine.ControlService(name, ServiceControl.Start)));
-                    case "win32_service.stopservice":
-                        return Result(ServiceResult(Machine.ControlService(name, ServiceControl.Stop)));
                     case "win32_service.delete":
                         Delete(path);
                         return Result(0);
@@ -398,22 +392,6 @@ namespace WindowsHostStandIn
             var result = new ManagementBaseObject();
             result.Values["ReturnValue"] = returnValue;
             return result;
-        }
-
-        /// <summary>
-        /// Win32_Service return codes for service manager errors: 10 already running, 14
-        /// disabled, 5 cannot accept the control, 6 not active.
-        /// </summary>
-        private static uint ServiceResult(int error)
-        {
-            switch (error)
-            {
-                case 0: return 0;
-                case 1056: return 10;
-                case 1058: return 14;
-                case 1061: return 5;
-                default: return 6;
-            }
         }
 
         /// <summary>
