@@ -147,6 +147,21 @@ namespace TeltaTia
         }
 
         /// <summary>
+        /// Stops the item's service unless it is stopped; true when it had to be stopped.
+        /// </summary>
+        private static bool StopIfRunning(ServiceItem item)
+        {
+            using (var service = new ServiceController(item.ServiceName, item.MachineName))
+            {
+                if (service.Status == ServiceControllerStatus.Stopped)
+                    return false;
+                service.Stop();
+                service.WaitForStatus(ServiceControllerStatus.Stopped, ServiceTimeout);
+                return true;
+            }
+        }
+
+        /// <summary>
         /// Copies the service program's files from the install folder into the service folder and
         /// creates the Windows service when it does not exist yet; a running service is stopped
         /// around the copy and started again. The instance gets a tblServers row if it has none.
@@ -159,19 +174,7 @@ namespace TeltaTia
             try
             {
                 var exists = ServiceExists(item);
-                var wasRunning = false;
-                if (exists)
-                {
-                    using (var service = new ServiceController(item.ServiceName, item.MachineName))
-                    {
-                        wasRunning = service.Status != ServiceControllerStatus.Stopped;
-                        if (wasRunning)
-                        {
-                            service.Stop();
-                            service.WaitForStatus(ServiceControllerStatus.Stopped, ServiceTimeout);
-                        }
-                    }
-                }
+                var wasRunning = exists && StopIfRunning(item);
 
                 Directory.CreateDirectory(serviceFolder);
                 foreach (var file in Directory.GetFiles(installFolder, "ASDataCollectionService.*"))
@@ -268,14 +271,7 @@ namespace TeltaTia
             FileTraceListener.WriteLineInfo(msg);
             try
             {
-                using (var service = new ServiceController(item.ServiceName, item.MachineName))
-                {
-                    if (service.Status != ServiceControllerStatus.Stopped)
-                    {
-                        service.Stop();
-                        service.WaitForStatus(ServiceControllerStatus.Stopped, ServiceTimeout);
-                    }
-                }
+                StopIfRunning(item);
 
                 using (var service = new ManagementObject(string.Format(@"\\{0}\root\cimv2:Win32_Service.Name='{1}'", item.MachineName, item.ServiceName)))
                 {
