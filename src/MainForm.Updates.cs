@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using TeltaTia.BitsUpdate;
 
 namespace TeltaTia
@@ -74,8 +75,10 @@ namespace TeltaTia
             {
                 try
                 {
+                    // Polled: under Mono WaitForExit returns at once for a process that is not a child.
                     using (var process = Process.GetProcessById(int.Parse(pid)))
-                        process.WaitForExit();
+                        while (!process.HasExited)
+                            Thread.Sleep(100);
                 }
                 catch (ArgumentException)
                 {

@@ -62,6 +62,7 @@ namespace TeltaTia
     {
         private readonly ObservableList<T> _list;
         private readonly SynchronizationContext _context = SynchronizationContext.Current;
+        private readonly Thread _thread = Thread.CurrentThread;
 
         public BindingObservableList(ObservableList<T> list)
         {
@@ -128,7 +129,7 @@ namespace TeltaTia
 
         private void Raise(ListChangedEventArgs e)
         {
-            if (_context != null && SynchronizationContext.Current != _context)
+            if (_context != null && Thread.CurrentThread != _thread)
             {
                 _context.Post(state => Raise(e), null);
                 return;

@@ -78,7 +78,8 @@ namespace TeltaTia
             if (_suspendCount > 0)
                 return;
             ExecuteOnce();
-            RestartTimer();
+            if (_suspendCount == 0)
+                _timer.Change(_interval, Timeout.Infinite);
         }
 
         /// <summary>
@@ -111,12 +112,13 @@ namespace TeltaTia
         }
 
         /// <summary>
-        /// Starts the interval again from now, unless the timer is suspended.
+        /// Runs the callback at once on the timer's thread, unless the timer is suspended; the
+        /// timer then goes on every interval.
         /// </summary>
         public void RestartTimer()
         {
             if (_suspendCount == 0)
-                _timer.Change(_interval, Timeout.Infinite);
+                _timer.Change(0, Timeout.Infinite);
         }
         #endregion
     }

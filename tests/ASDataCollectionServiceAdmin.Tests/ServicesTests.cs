@@ -102,6 +102,42 @@ namespace ASDataCollectionServiceAdmin.Tests
         }
 
         [Fact]
+        public void StartAndStopFromThePanelRunTheCheckAtOnce()
+        {
+            var item = CheckedItem();
+            AddService(item.ServiceName, "State=Stopped");
+            _mainForm.Show();
+            try
+            {
+                using (var screen = new ServicesUserControl(_mainForm))
+                {
+                    Assert.True(WaitFor(() => item.ServiceStatus == "Stopped"));
+                    typeof(ServicesUserControl).GetMethod("StartService", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { item });
+                    Assert.True(WaitFor(() => item.ServiceStatus == "Running"));
+                    typeof(ServicesUserControl).GetMethod("StopService", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { item });
+                    Assert.True(WaitFor(() => item.ServiceStatus == "Stopped"));
+                }
+            }
+            finally
+            {
+                _mainForm.CheckServicesTimerThread.SuspendTimer();
+            }
+        }
+
+        /// <summary>
+        /// True once the condition holds, within a second and a half (the check runs every 5 s).
+        /// </summary>
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 30 && !condition(); i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        [Fact]
         public void CheckFillsTheItemAndMarksARemovedServiceNotInstalled()
         {
             var item = CheckedItem();

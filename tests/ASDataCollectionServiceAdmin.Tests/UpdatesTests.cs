@@ -137,7 +137,9 @@ namespace ASDataCollectionServiceAdmin.Tests
             File.WriteAllText(item.ServicePath, "old");
             var log = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".log");
             var oldListener = MainForm.fileTraceListener;
-            var program = Process.Start("sleep", "1");
+            // The old program is not this process's child, as in a real update.
+            var shell = Process.Start(new ProcessStartInfo("sh", "-c 'sleep 2 > /dev/null & echo $!'") { RedirectStandardOutput = true, UseShellExecute = false });
+            var program = Process.GetProcessById(int.Parse(shell.StandardOutput.ReadLine()));
             try
             {
                 MainForm.RunSelfUpdate(new[] { "/ui:no", "/action:selfupdate", "/waitfor:" + program.Id, "/logfile:" + log });
