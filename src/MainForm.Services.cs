@@ -163,8 +163,9 @@ namespace TeltaTia
 
         /// <summary>
         /// Copies the service program's files from the install folder into the service folder and
-        /// creates the Windows service when it does not exist yet; a running service is stopped
-        /// around the copy and started again. The instance gets a tblServers row if it has none.
+        /// creates the Windows service when it does not exist yet, else applies the item's account
+        /// to it; a running service is stopped around the copy and started again. The instance
+        /// gets a tblServers row if it has none.
         /// </summary>
         public void InstallService(string installFolder, string serviceFolder, ServiceItem item)
         {
@@ -175,6 +176,8 @@ namespace TeltaTia
             {
                 var exists = ServiceExists(item);
                 var wasRunning = exists && StopIfRunning(item);
+                if (exists)
+                    ChangeServiceAccount(item);
 
                 Directory.CreateDirectory(serviceFolder);
                 foreach (var file in Directory.GetFiles(installFolder, "ASDataCollectionService.*"))
@@ -206,12 +209,14 @@ namespace TeltaTia
         }
 
         /// <summary>
-        /// Creates the Windows service through WMI with the item's account, or MainForm's.
+        /// The StartName and StartPassword of the item's account, or MainForm's; both null for
+        /// LocalSystem.
         /// </summary>
-        private void CreateService(ServiceItem item, string servicePath)
+        private void GetStartName(ServiceItem item, out string startName, out string startPassword)
         {
             var account = string.IsNullOrEmpty(item.ServiceLogonAccount) ? ServiceAccount.ToString() : item.ServiceLogonAccount;
-            string startName = null, startPassword = null;
+            startName = null;
+            startPassword = null;
             if (account == System.ServiceProcess.ServiceAccount.User.ToString())
             {
                 startName = string.IsNullOrEmpty(item.ServiceLogonUsername) ? ServiceUsername : item.ServiceLogonUsername;
@@ -221,7 +226,14 @@ namespace TeltaTia
             {
                 startName = @"NT AUTHORITY\" + account;
             }
+        }
 
+        /// <summary>
+        /// Creates the Windows service through WMI with the item's account, or MainForm's.
+        /// </summary>
+        private void CreateService(ServiceItem item, string servicePath)
+        {
+            GetStartName(item, out var startName, out var startPassword);
             using (var serviceClass = new ManagementClass(string.Format(@"\\{0}\root\cimv2:Win32_Service", item.MachineName)))
             {
                 var inParams = serviceClass.GetMethodParameters("Create");
@@ -237,6 +249,28 @@ namespace TeltaTia
                 var returnValue = Convert.ToUInt32(serviceClass.InvokeMethod("Create", inParams, null)["ReturnValue"]);
                 if (returnValue != 0)
                     throw new InvalidOperationException(string.Format("The '{0}' service could not be created (Win32_Service.Create returned {1}).", item.ServiceName, returnValue));
+            }
+        }
+
+        /// <summary>
+        /// Applies the item's account to its existing service through WMI when the item carries
+        /// one (a ServiceAccount name, as the Services screen sets it; a StartName read back from
+        /// the service is left as it is).
+        /// </summary>
+        private void ChangeServiceAccount(ServiceItem item)
+        {
+            if (!Enum.IsDefined(typeof(System.ServiceProcess.ServiceAccount), item.ServiceLogonAccount))
+                return;
+
+            GetStartName(item, out var startName, out var startPassword);
+            using (var service = new ManagementObject(string.Format(@"\\{0}\root\cimv2:Win32_Service.Name='{1}'", item.MachineName, item.ServiceName)))
+            {
+                var inParams = service.GetMethodParameters("Change");
+                inParams["StartName"] = startName;
+                inParams["StartPassword"] = startPassword;
+                var returnValue = Convert.ToUInt32(service.InvokeMethod("Change", inParams, null)["ReturnValue"]);
+                if (returnValue != 0)
+                    throw new InvalidOperationException(string.Format("The account of the '{0}' service could not be changed (Win32_Service.Change returned {1}).", item.ServiceName, returnValue));
             }
         }
 

@@ -78,10 +78,14 @@ namespace TeltaTia.ClusterManager
          return GetExistingResource(name);
       }
 
+      /// <summary>
+      /// Takes the resource offline first: the cluster deletes only an offline or failed resource.
+      /// </summary>
       public void DeleteResource(string name)
       {
          using (var resource = GetExistingResource(name))
          {
+            resource.Instance.InvokeMethod("TakeOffline", new object[] { TimeOutSeconds });
             resource.Instance.InvokeMethod("DeleteResource", null, null);
          }
       }

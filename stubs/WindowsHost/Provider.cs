@@ -122,6 +122,7 @@ namespace WindowsHostStandIn
         {
             { "Win32_Service.Create", "Name DisplayName PathName ServiceType ErrorControl StartMode DesktopInteract StartName StartPassword LoadOrderGroup LoadOrderGroupDependencies ServiceDependencies" },
             { "Win32_Service.Delete", "" },
+            { "Win32_Service.Change", "StartName StartPassword" },
             { "MSCluster_Resource.CreateResource", "Group ResourceName ResourceType SeparateMonitor" },
             { "MSCluster_Resource.BringOnline", "TimeOut" },
             { "MSCluster_Resource.TakeOffline", "TimeOut" },
@@ -361,6 +362,10 @@ namespace WindowsHostStandIn
                     case "win32_service.delete":
                         Delete(path);
                         return Result(0);
+                    case "win32_service.change":
+                        if (p["StartName"] != null)
+                            Put(path, new Dictionary<string, object> { { "StartName", p["StartName"] } });
+                        return Result(0);
                     case "mscluster_resource.createresource":
                         CreateResource((string)p["Group"], (string)p["ResourceName"], (string)p["ResourceType"], Convert.ToBoolean(p["SeparateMonitor"]));
                         break;
@@ -371,6 +376,9 @@ namespace WindowsHostStandIn
                         SetResourceOnline(name, false);
                         break;
                     case "mscluster_resource.deleteresource":
+                        var state = Convert.ToUInt32(Load(path)["State"]);
+                        if (state != 3 && state != 4)
+                            throw new ManagementException(ManagementStatus.Failed, string.Format("The cluster resource '{0}' is neither offline nor failed (state {1}).", name, state));
                         Delete(path);
                         break;
                     case "mscluster_resource.adddependency":

@@ -97,6 +97,51 @@ namespace ASDataCollectionServiceAdmin.Tests
         }
 
         [Fact]
+        public void ReinstallAppliesTheAccountItAskedForButKeepsAnAccountReadFromTheService()
+        {
+            using (var mainForm = NewMainForm())
+            {
+                var item = mainForm.ServiceItems[0];
+                item.ServiceLogonAccount = ServiceAccount.User.ToString();
+                item.ServiceLogonUsername = @".\bob";
+                item.ServiceLogonPassword = "secret";
+
+                mainForm.InstallService(MainForm.InstallFolder, item.ServiceFolder, item);
+                Assert.Equal(@".\bob", item.ServiceLogonAccount);
+
+                mainForm.InstallService(MainForm.InstallFolder, item.ServiceFolder, item);
+                Assert.Contains(@"StartName=.\bob", File.ReadAllLines(Path.Combine(_machine, "services", item.ServiceName)));
+            }
+        }
+
+        [Fact]
+        public void UninstallAnsweredYesDeletesAResourceThatWasOnline()
+        {
+            using (var mainForm = NewMainForm())
+            using (var screen = new ServicesUserControl(mainForm))
+            using (var answer = new Timer { Interval = 50 })
+            {
+                var item = mainForm.ServiceItems[0];
+                Call(screen, "CreateASDataCollectionClusterResource", mainForm.ClusterManager, item);
+                mainForm.RefreshClusterInformation();
+                mainForm.ClusterManager.BringResourceOnline(item.ServiceClusterResource);
+                Assert.Equal(StateResources.Online, mainForm.ClusterManager.GetResource(item.ServiceClusterResource).State);
+
+                answer.Tick += (sender, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                        box.DialogResult = DialogResult.Yes;
+                };
+                answer.Start();
+                Call(screen, "UninstallService", item);
+
+                for (var i = 0; i < 100 && mainForm.ClusterManager.GetResource("AS Data Collection Service (A)") != null; i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Null(mainForm.ClusterManager.GetResource("AS Data Collection Service (A)"));
+            }
+        }
+
+        [Fact]
         public void GroupSurvivesSaveAndReloadButAntiAffinityIsWrittenOnlyUpTo2008R2()
         {
             var manager = new ClusterManager(".");
