@@ -14,7 +14,7 @@ namespace TeltaTia
 		{
 			// Without a comparer, this falls back to List.Contains with default equality.
 			if (comparer != null)
-				return !(Find(x => comparer.Compare(x, item) == 0) == null);
+				return Exists(x => comparer.Compare(x, item) == 0);
 			else
 				return base.Contains(item);
 		}

@@ -990,7 +990,7 @@ namespace TeltaTia
 		/// </summary>
 		private void StartService(ServiceItem serviceItem)
 		{
-			pnlServiceStatusButtons.Enabled = false;
+			ControlHelper.SetProperty(pnlServiceStatusButtons, "Enabled", false);
 
 			try
 			{
@@ -1051,8 +1051,11 @@ namespace TeltaTia
 					MainForm.CheckServicesTimerThread.RestartTimer();
 				}
 			}
-			catch
-			{ }
+			catch (Exception ex)
+			{
+				FileTraceListener.WriteLineException(ex.ToString());
+				this.UpdateCurrentSelectedServiceInformation();
+			}
 		}
 
 		/// <summary>
@@ -1130,7 +1133,7 @@ namespace TeltaTia
 		/// </summary>
 		private void StopService(ServiceItem serviceItem)
 		{
-			pnlServiceStatusButtons.Enabled = false;
+			ControlHelper.SetProperty(pnlServiceStatusButtons, "Enabled", false);
 			try
 			{
 				var msg = string.Format("Stopping '{0}' service...", serviceItem.ServiceName);
@@ -1181,15 +1184,18 @@ namespace TeltaTia
 					MainForm.CheckServicesTimerThread.RestartTimer();
 				}
 			}
-			catch
-			{ }
+			catch (Exception ex)
+			{
+				FileTraceListener.WriteLineException(ex.ToString());
+				this.UpdateCurrentSelectedServiceInformation();
+			}
 		}
 
 		/// <summary>
-		/// Declining the confirmation resumes the timer and returns. No worker starts and
+		/// Declining the confirmation resumes the timer and returns false. No worker starts and
 		/// StopAllServicesCompleted is not raised.
 		/// </summary>
-		private void StopAllServices(bool hideProgressFormOnCompletion = true)
+		private bool StopAllServices(bool hideProgressFormOnCompletion = true)
 		{
 			if (this.MainForm.CheckServicesTimerThread != null)
 			{
@@ -1210,7 +1216,7 @@ namespace TeltaTia
 				{
 					this.MainForm.CheckServicesTimerThread.ResumeTimer();
 				}
-				return;
+				return false;
 			}
 
 			RefreshServicesInformation(false);
@@ -1262,6 +1268,7 @@ namespace TeltaTia
 
 				this.RefreshServicesInformation(false);
 			}, null);
+			return true;
 		}
 
 		/// <summary>
@@ -1290,7 +1297,8 @@ namespace TeltaTia
 		/// <summary>
 		/// Restart All is chained through the two private completion events: StopAllServices runs
 		/// first, and only when its worker finishes does StartAllServices begin. Each handler
-		/// unsubscribes itself, so a later Start All or Stop All does not trigger the chain again.
+		/// unsubscribes itself, and a declined Stop All prompt unsubscribes the stop handler, so a
+		/// later Start All or Stop All does not trigger the chain again.
 		/// Both calls pass false so the progress form stays up between the two phases. The start
 		/// handler hides it at the very end.
 		/// </summary>
@@ -1315,7 +1323,8 @@ namespace TeltaTia
 			};
 			this.StopAllServicesCompleted += onStopAllServiceCompleted;
 
-			this.StopAllServices(false);
+			if (!this.StopAllServices(false))
+				this.StopAllServicesCompleted -= onStopAllServiceCompleted;
 		}
 
 		/// <summary>

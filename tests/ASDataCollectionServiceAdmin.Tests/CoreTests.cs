@@ -104,6 +104,8 @@ namespace ASDataCollectionServiceAdmin.Tests
 
             Assert.False(list.Contains("ALPHA", null));
             Assert.True(list.Contains("ALPHA", (IComparer)StringComparer.OrdinalIgnoreCase));
+            Assert.False(new ListEx<int> { 1 }.Contains(2, Comparer.Default));
+            Assert.True(new ListEx<string> { null }.Contains(null, (IComparer)StringComparer.OrdinalIgnoreCase));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using TeltaTia;
 using Xunit;
 
@@ -122,6 +123,78 @@ namespace ASDataCollectionServiceAdmin.Tests
             {
                 _mainForm.CheckServicesTimerThread.SuspendTimer();
             }
+        }
+
+        [Fact]
+        public void StartAllRunsOnItsWorkerAndADeclinedRestartAllLeavesNoStartBehind()
+        {
+            var item = CheckedItem();
+            AddService(item.ServiceName, "State=Stopped");
+            var answers = new System.Collections.Generic.Queue<DialogResult>(new[] { DialogResult.No, DialogResult.Yes });
+            var checkCrossThreadCalls = Control.CheckForIllegalCrossThreadCalls;
+            using (var form = new Form())
+            using (var answer = new Timer { Interval = 50 })
+            {
+                var screen = new ServicesUserControl(_mainForm) { Dock = DockStyle.Fill };
+                form.Controls.Add(screen);
+                form.Show();
+                answer.Tick += (sender, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                        box.DialogResult = answers.Dequeue();
+                };
+                answer.Start();
+                try
+                {
+                    Control.CheckForIllegalCrossThreadCalls = true;
+                    Call(screen, "StartAllServices", true);
+                    Assert.True(WaitFor(() => ServiceState(item.ServiceName) == "Running"));
+
+                    Call(screen, "RestartAllServices");
+                    Call(screen, "StopAllServices", true);
+                    Assert.True(WaitFor(() => ServiceState(item.ServiceName) == "Stopped"));
+                    Assert.False(WaitFor(() => ServiceState(item.ServiceName) == "Running"));
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = checkCrossThreadCalls;
+                }
+            }
+        }
+
+        [Fact]
+        public void AStartOrStopThatFailsIsLoggedAndLeavesThePanelEnabled()
+        {
+            var item = CheckedItem();
+            var log = new StringWriter();
+            var listener = new System.Diagnostics.TextWriterTraceListener(log);
+            using (var form = new Form())
+            {
+                var screen = new ServicesUserControl(_mainForm) { Dock = DockStyle.Fill };
+                form.Controls.Add(screen);
+                form.Show();
+                var statusButtons = screen.Controls.Find("pnlServiceStatusButtons", true)[0];
+                System.Diagnostics.Trace.Listeners.Add(listener);
+                try
+                {
+                    foreach (var name in new[] { "StartService", "StopService" })
+                    {
+                        Call(screen, name, item);
+                        Assert.True(WaitFor(() => statusButtons.Enabled));
+                        Assert.Contains("Error: System.InvalidOperationException", log.ToString());
+                        log.GetStringBuilder().Clear();
+                    }
+                }
+                finally
+                {
+                    System.Diagnostics.Trace.Listeners.Remove(listener);
+                }
+            }
+        }
+
+        private static void Call(ServicesUserControl screen, string name, params object[] arguments)
+        {
+            typeof(ServicesUserControl).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, arguments);
         }
 
         /// <summary>
