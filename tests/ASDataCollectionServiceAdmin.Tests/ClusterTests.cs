@@ -219,7 +219,7 @@ namespace ASDataCollectionServiceAdmin.Tests
             File.WriteAllLines(path, lines);
         }
 
-        private static object Call(object target, string method, params object[] args)
+        internal static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using TeltaTia;
 using Xunit;
@@ -88,8 +87,7 @@ namespace ASDataCollectionServiceAdmin.Tests
             AddService(item.ServiceName, "State=Stopped");
             using (var screen = new ServicesUserControl(_mainForm))
             {
-                Action<string> call = name => typeof(ServicesUserControl)
-                    .GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { item });
+                Action<string> call = name => ClusterTests.Call(screen, name, item);
 
                 call("StartService");
                 Assert.Equal("Running", ServiceState(item.ServiceName));
@@ -113,9 +111,9 @@ namespace ASDataCollectionServiceAdmin.Tests
                 using (var screen = new ServicesUserControl(_mainForm))
                 {
                     Assert.True(WaitFor(() => item.ServiceStatus == "Stopped"));
-                    typeof(ServicesUserControl).GetMethod("StartService", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { item });
+                    ClusterTests.Call(screen, "StartService", item);
                     Assert.True(WaitFor(() => item.ServiceStatus == "Running"));
-                    typeof(ServicesUserControl).GetMethod("StopService", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { item });
+                    ClusterTests.Call(screen, "StopService", item);
                     Assert.True(WaitFor(() => item.ServiceStatus == "Stopped"));
                 }
             }
@@ -147,11 +145,11 @@ namespace ASDataCollectionServiceAdmin.Tests
                 try
                 {
                     Control.CheckForIllegalCrossThreadCalls = true;
-                    Call(screen, "StartAllServices", true);
+                    ClusterTests.Call(screen, "StartAllServices", true);
                     Assert.True(WaitFor(() => ServiceState(item.ServiceName) == "Running"));
 
-                    Call(screen, "RestartAllServices");
-                    Call(screen, "StopAllServices", true);
+                    ClusterTests.Call(screen, "RestartAllServices");
+                    ClusterTests.Call(screen, "StopAllServices", true);
                     Assert.True(WaitFor(() => ServiceState(item.ServiceName) == "Stopped"));
                     Assert.False(WaitFor(() => ServiceState(item.ServiceName) == "Running"));
                 }
@@ -179,7 +177,7 @@ namespace ASDataCollectionServiceAdmin.Tests
                 {
                     foreach (var name in new[] { "StartService", "StopService" })
                     {
-                        Call(screen, name, item);
+                        ClusterTests.Call(screen, name, item);
                         Assert.True(WaitFor(() => statusButtons.Enabled));
                         Assert.Contains("Error: System.InvalidOperationException", log.ToString());
                         log.GetStringBuilder().Clear();
@@ -190,11 +188,6 @@ namespace ASDataCollectionServiceAdmin.Tests
                     System.Diagnostics.Trace.Listeners.Remove(listener);
                 }
             }
-        }
-
-        private static void Call(ServicesUserControl screen, string name, params object[] arguments)
-        {
-            typeof(ServicesUserControl).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, arguments);
         }
 
         /// <summary>
