@@ -147,7 +147,7 @@ namespace TeltaTia
             }
         }
 
-        private void Updater_UpdateChecked(object sender, UpdateCheckedEventArgs e1)
+        private void Updater_UpdateChecked(object sender, UpdateCheckedEventArgs e)
         {
             var updater = sender as BitsUpdater;
 
@@ -155,7 +155,7 @@ namespace TeltaTia
             {
                 var sMessage = string.Empty;
 
-                if (e1.UpdatesAvailable)
+                if (e.UpdatesAvailable)
                 {
                     var version = new Version(updater._updateManifest.Version);
                     MainForm.UpdateVersionRevision = version.Revision;
@@ -198,7 +198,7 @@ namespace TeltaTia
             }));
         }
 
-        private void Updater_UpdateDownloaded(object sender, UpdateDownloadedEventArgs e1)
+        private void Updater_UpdateDownloaded(object sender, UpdateDownloadedEventArgs e)
         {
             var updater = sender as BitsUpdater;
 
@@ -228,9 +228,9 @@ namespace TeltaTia
                         Directory.Delete(tempFolder, true);
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    MainForm.ExceptionHandler(null, ex2);
+                    MainForm.ExceptionHandler(null, ex);
                 }
 
                 FileTraceListener.WriteLineInfo("UpdateDownloaded: Extracting all files from the archive into a temp folder {0}.", tempFolder);
@@ -249,8 +249,8 @@ namespace TeltaTia
 
                 FileTraceListener.WriteLineInfo("UpdateDownloaded: Renaming extracted files in the temp folder {0}.", tempFolder);
                 var newFolder = new DirectoryInfo(tempFolder);
-                var files2 = newFolder.GetFiles("*.deploy", SearchOption.AllDirectories);
-                foreach (var file in files2)
+                var deployFiles = newFolder.GetFiles("*.deploy", SearchOption.AllDirectories);
+                foreach (var file in deployFiles)
                 {
                     File.Move(file.FullName, file.FullName.Replace(".deploy", ""));
                 }
@@ -278,11 +278,11 @@ namespace TeltaTia
             }
         }
 
-        private void Updater_UpdateDownloadError(object sender, UpdateErrorEventArgs e1)
+        private void Updater_UpdateDownloadError(object sender, UpdateErrorEventArgs e)
         {
             this.BeginInvoke(new MethodInvoker(() =>
             {
-                var sMessage = @"UpdateDownloadError occured: " + e1.Description;
+                var sMessage = @"UpdateDownloadError occured: " + e.Description;
                 FileTraceListener.WriteLineInfo(sMessage);
 
                 this.txtUpdateAvailability.Text = sMessage;
@@ -290,7 +290,7 @@ namespace TeltaTia
             }));
         }
 
-        private void Updater_UpdateDownloadProgressChanged(object sender, UpdateProgressEventArgs e1)
+        private void Updater_UpdateDownloadProgressChanged(object sender, UpdateProgressEventArgs e)
         {
             try
             {
@@ -298,7 +298,7 @@ namespace TeltaTia
 
                 this.BeginInvoke(new MethodInvoker(() =>
                 {
-                    this.prbDownloadStatus.Value = (int)((double)e1.BytesTranferred / (double)e1.BytesTotal * 100);
+                    this.prbDownloadStatus.Value = (int)((double)e.BytesTransferred / (double)e.BytesTotal * 100);
                 }));
             }
             catch
@@ -368,9 +368,9 @@ namespace TeltaTia
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                MainForm.ExceptionHandler(null, ex2);
+                MainForm.ExceptionHandler(null, ex);
             }
         }
 

@@ -39,7 +39,7 @@ namespace TeltaTia
 		/// Servers recorded in the database that do not run on this machine. They are shown only
 		/// when "Show All Licenses" is checked.
 		/// </summary>
-		List<ServiceItem> NonLocalServceItems = new List<ServiceItem>();
+		List<ServiceItem> NonLocalServiceItems = new List<ServiceItem>();
 
 		BindingObservableListSource<ServiceItem> _dataSource = new BindingObservableListSource<ServiceItem>();
 
@@ -543,7 +543,7 @@ namespace TeltaTia
 				this.ServiceItems.Add(item);
 			}
 
-			NonLocalServceItems.Clear();
+			NonLocalServiceItems.Clear();
 			using (SqlConnection cnn = new SqlConnection(this.MainForm.ConnectionString))
 			using (SqlCommand cmd = new SqlCommand())
 			{
@@ -566,7 +566,7 @@ namespace TeltaTia
 						// collected. Names are compared without regard to case.
 						if (this.ServiceItems.Find(x => string.Equals(x.ASServerFullName, serverFullName, StringComparison.OrdinalIgnoreCase)) == null)
 						{
-							NonLocalServceItems.Add(new ServiceItem()
+							NonLocalServiceItems.Add(new ServiceItem()
 							{
 								ServerID = serverID,
 								ASServerFullName = serverFullName,
@@ -582,11 +582,11 @@ namespace TeltaTia
 			// Checking the box later only has to add them back.
 			if (chkShowAllLicenses.Checked)
 			{
-				this.ServiceItems.AddRange(NonLocalServceItems);
+				this.ServiceItems.AddRange(NonLocalServiceItems);
 			}
 
 			MainForm.LoadLicenses(this.ServiceItems);
-			MainForm.LoadLicenses(NonLocalServceItems);
+			MainForm.LoadLicenses(NonLocalServiceItems);
 		}
 
 		private void RefreshLicenses()
@@ -709,7 +709,7 @@ namespace TeltaTia
 
 			if (this.grdServices.Columns[e.ColumnIndex].Name == "LicenseExpDate")
 			{
-				// If it is licensed, and the expiration date is not speciified, then it is perpetual license.
+				// If it is licensed, and the expiration date is not specified, then it is perpetual license.
 				if (serviceItem.LicenseStatus.HasFlag(LicenseStatusEnum.Licensed)
 					&& string.IsNullOrEmpty((string)dataGridViewRow.Cells["LicenseExpDate"].Value))
 				{
@@ -748,8 +748,8 @@ namespace TeltaTia
 			// Order matters. The license is validated first, then written to the database, then
 			// copied into the in-memory item, then saved as a local file. If the database write
 			// throws, the item and the file stay untouched and the method returns false.
-			LicenseStatusEnum x = LicensesUserControl.CheckLicense(licenseText, serviceItem.ASServerFullName);
-			if (x.HasFlag(LicenseStatusEnum.Licensed))
+			LicenseStatusEnum licenseStatus = LicensesUserControl.CheckLicense(licenseText, serviceItem.ASServerFullName);
+			if (licenseStatus.HasFlag(LicenseStatusEnum.Licensed))
 			{
 				XmlDocument doc = new XmlDocument();
 				// With no resolver, parsing does not fetch external DTDs or entities referenced by
@@ -773,7 +773,7 @@ namespace TeltaTia
 					LicensesUserControl.WriteLicenseToDatabase(licenseText, serviceItem.ASServerFullName, clientName, serviceItem.ServerID, this.MainForm.ConnectionString);
 					try
 					{
-						serviceItem.LicenseStatus = x;
+						serviceItem.LicenseStatus = licenseStatus;
 						serviceItem.LicenseText = licenseText;
 						if (!string.IsNullOrEmpty(serviceItem.LicenseText))
 						{
@@ -834,7 +834,7 @@ namespace TeltaTia
 			{
 				using (new CenterDialog(this.FindForm()))
 				{
-					MessageBox.Show(RequestLicenseDialog.GetLicenseStatusMessage(x), "Check License"
+					MessageBox.Show(RequestLicenseDialog.GetLicenseStatusMessage(licenseStatus), "Check License"
 						, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
 				return false;
@@ -1072,13 +1072,13 @@ namespace TeltaTia
 		{
 			if (this.chkShowAllLicenses.Checked)
 			{
-				this.ServiceItems.AddRange(NonLocalServceItems);
+				this.ServiceItems.AddRange(NonLocalServiceItems);
 			}
 			else
 			{
-				foreach (var x in NonLocalServceItems)
+				foreach (var item in NonLocalServiceItems)
 				{
-					this.ServiceItems.Remove(x);
+					this.ServiceItems.Remove(item);
 				}
 				// Removing rows can leave the current row unselected. Reselecting it keeps the
 				// license preview and the button states in step.
@@ -1181,11 +1181,11 @@ namespace TeltaTia
 														insert tblConfiguration (ConfigName,ConfigValue,ConfigOwner,ServerID) 
 															values ('License',@ParamValue,@ConfigOwner,{0})", serverID);
 
-				using (SqlCommand csmd = new SqlCommand(commandText, cnn))
+				using (SqlCommand cmd = new SqlCommand(commandText, cnn))
 				{
-					csmd.Parameters.AddWithValue("@ParamValue", System.Text.Encoding.UTF8.GetBytes(licenseText));
-					csmd.Parameters.AddWithValue("@ConfigOwner", licenseFilePath);
-					csmd.ExecuteNonQuery();
+					cmd.Parameters.AddWithValue("@ParamValue", System.Text.Encoding.UTF8.GetBytes(licenseText));
+					cmd.Parameters.AddWithValue("@ConfigOwner", licenseFilePath);
+					cmd.ExecuteNonQuery();
 				}
 			}
 			FileTraceListener.WriteLineInfo("The License has been written into the database.");

@@ -405,11 +405,11 @@ namespace TeltaTia
 			// An empty ClusterOwner never matches. When the owner is a node other than
 			// MainForm.ClusterMachineName, the status buttons are disabled and the host message is
 			// shown with the owner and group filled in.
-			var isClusterServiceLocal = !string.IsNullOrEmpty(serviceItem.ClusterOwner) && !string.Equals(serviceItem.ClusterOwner, this.MainForm.ClusterMachineName, StringComparison.OrdinalIgnoreCase);
+			var isHostedOnOtherNode = !string.IsNullOrEmpty(serviceItem.ClusterOwner) && !string.Equals(serviceItem.ClusterOwner, this.MainForm.ClusterMachineName, StringComparison.OrdinalIgnoreCase);
 
-			this.pnlServiceStatusButtons.Enabled = !isClusterServiceLocal;
-			this.lblClusterHostInfo.Visible = isClusterServiceLocal;
-			if (isClusterServiceLocal)
+			this.pnlServiceStatusButtons.Enabled = !isHostedOnOtherNode;
+			this.lblClusterHostInfo.Visible = isHostedOnOtherNode;
+			if (isHostedOnOtherNode)
 			{
 				this.lblClusterHostInfo.Text = string.Format(_clusterHostInfoFormat, serviceItem.ClusterOwner, serviceItem.ClusterGroup);
 			}
@@ -1478,7 +1478,7 @@ namespace TeltaTia
 			this.lblClusterHostInfo = new System.Windows.Forms.Label();
 			this.pnlResults = new System.Windows.Forms.Panel();
 			this.ctxGridMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-			this.tsInstalAll = new System.Windows.Forms.ToolStripMenuItem();
+			this.tsInstallAll = new System.Windows.Forms.ToolStripMenuItem();
 			this.tsUninstallAll = new System.Windows.Forms.ToolStripMenuItem();
 			this.tsStartAll = new System.Windows.Forms.ToolStripMenuItem();
 			this.tsStopAll = new System.Windows.Forms.ToolStripMenuItem();
@@ -2038,7 +2038,7 @@ namespace TeltaTia
 			// ctxGridMenu
 			// 
 			this.ctxGridMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-			this.tsInstalAll,
+			this.tsInstallAll,
 			this.tsUninstallAll,
 			this.tsStartAll,
 			this.tsStopAll,
@@ -2058,11 +2058,11 @@ namespace TeltaTia
 			this.ctxGridMenu.Size = new System.Drawing.Size(153, 330);
 			this.ctxGridMenu.ItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.ctxGridMenu_ItemClicked);
 			// 
-			// tsInstalAll
+			// tsInstallAll
 			// 
-			this.tsInstalAll.Name = "tsInstalAll";
-			this.tsInstalAll.Size = new System.Drawing.Size(152, 22);
-			this.tsInstalAll.Text = "Install All";
+			this.tsInstallAll.Name = "tsInstallAll";
+			this.tsInstallAll.Size = new System.Drawing.Size(152, 22);
+			this.tsInstallAll.Text = "Install All";
 			// 
 			// tsUninstallAll
 			// 
@@ -2223,7 +2223,7 @@ namespace TeltaTia
 		private System.Windows.Forms.Panel pnlServiceStatusButtons;
 		private System.Windows.Forms.Button btnPauseService;
 		private System.Windows.Forms.ContextMenuStrip ctxGridMenu;
-		private System.Windows.Forms.ToolStripMenuItem tsInstalAll;
+		private System.Windows.Forms.ToolStripMenuItem tsInstallAll;
 		private System.Windows.Forms.ToolStripMenuItem tsUninstallAll;
 		private System.Windows.Forms.ToolStripMenuItem tsStartAll;
 		private System.Windows.Forms.ToolStripMenuItem tsStopAll;

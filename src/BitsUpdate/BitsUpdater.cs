@@ -64,7 +64,7 @@ namespace TeltaTia.BitsUpdate
                             output.Write(buffer, 0, n);
                             done += n;
                             if (total > 0)
-                                UpdateDownloadProgressChanged?.Invoke(this, new UpdateProgressEventArgs { BytesTranferred = done, BytesTotal = total });
+                                UpdateDownloadProgressChanged?.Invoke(this, new UpdateProgressEventArgs { BytesTransferred = done, BytesTotal = total });
                         }
                     }
                 }

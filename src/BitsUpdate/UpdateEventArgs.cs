@@ -18,7 +18,7 @@ namespace TeltaTia.BitsUpdate
 
     public class UpdateProgressEventArgs : EventArgs
     {
-        public long BytesTranferred { get; set; }
+        public long BytesTransferred { get; set; }
         public long BytesTotal { get; set; }
     }
 }

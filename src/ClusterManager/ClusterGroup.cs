@@ -114,7 +114,7 @@ namespace TeltaTia.ClusterManager
          // PrivateProperties is written only for the same two systems.
          if (opSystem == WindowsOperationSystem.Windows2008 || opSystem == WindowsOperationSystem.Windows2008R2)
          {
-            Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagemenBaseObject(PrivateProperties);
+            Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagementBaseObject(PrivateProperties);
          }
          Instance["State"] = (uint)State;
          // Nothing reaches the cluster until Put runs; a failure here leaves the cluster unchanged

@@ -25,7 +25,7 @@ namespace TeltaTia.ClusterManager
          _properties[name] = value;
       }
 
-      public static ManagementBaseObject ConvertToManagemenBaseObject(ClusterPrivateProperties properties)
+      public static ManagementBaseObject ConvertToManagementBaseObject(ClusterPrivateProperties properties)
       {
          return properties == null ? null : properties._properties;
       }

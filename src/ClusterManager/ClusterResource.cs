@@ -45,7 +45,7 @@ namespace TeltaTia.ClusterManager
       public void SaveToManagementObject(WindowsOperationSystem opSystem)
       {
          Instance["RestartAction"] = (uint)RestartAction;
-         Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagemenBaseObject(PrivateProperties);
+         Instance["PrivateProperties"] = ClusterPrivateProperties.ConvertToManagementBaseObject(PrivateProperties);
          Instance.Put();
       }
 

@@ -109,7 +109,7 @@ namespace ASDataCollectionServiceAdmin.Tests
                 var item = ((ServiceItemsList)field("ServiceItems")).Single(x => x.ASServerFullName == @"OTHERHOST\SQL9");
                 Assert.Equal("X-9", item.ServerOSSerialNumber);
                 Assert.NotEqual(0, item.ServerID);
-                Assert.Contains(item, (List<ServiceItem>)field("NonLocalServceItems"));
+                Assert.Contains(item, (List<ServiceItem>)field("NonLocalServiceItems"));
             }
         }
 

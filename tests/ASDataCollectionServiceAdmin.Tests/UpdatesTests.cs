@@ -33,7 +33,7 @@ namespace ASDataCollectionServiceAdmin.Tests
 
             updater = new BitsUpdater(() => url + MainForm.UpdateManifestFileName);
             updater.UpdateChecked += (s, e) => Add("checked " + e.UpdatesAvailable, true);
-            updater.UpdateDownloadProgressChanged += (s, e) => Add("progress " + e.BytesTranferred + "/" + e.BytesTotal, false);
+            updater.UpdateDownloadProgressChanged += (s, e) => Add("progress " + e.BytesTransferred + "/" + e.BytesTotal, false);
             updater.UpdateDownloaded += (s, e) => Add("downloaded", true);
             updater.UpdateDownloadError += (s, e) => Add("error " + e.Description, true);
         }
