@@ -505,28 +505,22 @@ namespace TeltaTia
 			// loading, since BeginInvoke needs a window handle.
 			WorkerThread.Start(state =>
 			{
-				MethodInvoker action = null;
-
 				LoadLicenses();
 
 				if (IsHandleCreated)
 				{
-					if (action == null)
+					BeginInvoke(new MethodInvoker(() =>
 					{
-						action = new MethodInvoker(() =>
-						{
-							// Handlers are attached only once the list is bound, so they never
-							// fire against an empty list. Both OnHandleDestroyed and
-							// OnUserControlClosing detach them; removing a handler that is no
-							// longer attached does nothing.
-							this._dataSource.DataSource = new BindingObservableList<ServiceItem>(this.ServiceItems);
-							this._dataSource.ListChanged += new ListChangedEventHandler(this._dataSource_ListChanged);
-							this._dataSource.CurrentItemChanged += new EventHandler(this._dataSource_CurrentItemChanged);
-							grdServices.DataSource = this._dataSource;
-							grdServices.AutoResizeColumns();
-						});
-					}
-					BeginInvoke(action);
+						// Handlers are attached only once the list is bound, so they never
+						// fire against an empty list. Both OnHandleDestroyed and
+						// OnUserControlClosing detach them; removing a handler that is no
+						// longer attached does nothing.
+						this._dataSource.DataSource = new BindingObservableList<ServiceItem>(this.ServiceItems);
+						this._dataSource.ListChanged += new ListChangedEventHandler(this._dataSource_ListChanged);
+						this._dataSource.CurrentItemChanged += new EventHandler(this._dataSource_CurrentItemChanged);
+						grdServices.DataSource = this._dataSource;
+						grdServices.AutoResizeColumns();
+					}));
 				}
 
 			}, null, "Load Licenses", null, true);
@@ -610,7 +604,7 @@ namespace TeltaTia
 		{
 			if (e.ListChangedType == ListChangedType.ItemChanged)
 			{
-				ServiceItem serviceItem = (ServiceItem)this._dataSource.Current;
+				ServiceItem serviceItem = this._dataSource.Current;
 			}
 		}
 

@@ -68,7 +68,7 @@ namespace TeltaTia
                 // re-parses and raises the event, even though the stored value ends up the same.
                 if (!object.Equals(_ASServerFullName, value))
                 {
-                    if (!(value == null))
+                    if (value != null)
                     {
                         // Stored upper-cased, so the case-insensitive lookups in ServiceItemsList
                         // match whatever casing callers pass.
@@ -778,14 +778,14 @@ namespace TeltaTia
 		{
 			// The match ignores case. A null fullName matches an item whose ASServerFullName is
 			// null, and a null entry in the list would throw here.
-			return !(Find(x => string.Equals(x.ASServerFullName, fullName, StringComparison.OrdinalIgnoreCase)) == null);
+			return Find(x => string.Equals(x.ASServerFullName, fullName, StringComparison.OrdinalIgnoreCase)) != null;
 		}
 
 		public bool ContainsInstanceName(string instanceName)
 		{
 			// The match ignores case. InstanceName is set only by parsing or its setter, so it may
 			// be empty for many items at once.
-			return !(Find(x => string.Equals(x.InstanceName, instanceName, StringComparison.OrdinalIgnoreCase)) == null);
+			return Find(x => string.Equals(x.InstanceName, instanceName, StringComparison.OrdinalIgnoreCase)) != null;
 		}
 
 		#region Comparer

@@ -524,7 +524,7 @@ namespace TeltaTia
 				Array.Sort(logFiles, StringComparer.OrdinalIgnoreCase);
 				var lastLogFile = logFiles.Last();
 
-				var p = System.Diagnostics.Process.Start("notepad", lastLogFile);
+				System.Diagnostics.Process.Start("notepad", lastLogFile);
 			}
 			catch
 			{
@@ -1036,7 +1036,7 @@ namespace TeltaTia
 					{
 						FileTraceListener.WriteLineInfo("Starting the service in standalone mode.");
 						service.Start();
-					};
+					}
 				
 					// WaitForStatus without a timeout blocks until the service reports Running.
 					// When ClusterManager is null, nothing above starts a clustered service, so
